@@ -1,0 +1,11 @@
+namespace AxisDomain.Enums
+{
+    /// <summary>
+    /// Selects which field identifies a product, its code or its barcode.
+    /// </summary>
+    public enum EProductIdentifiers
+    {
+        Code,
+        Barcode
+    }
+}
