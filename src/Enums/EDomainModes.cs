@@ -5,7 +5,7 @@ namespace AxisDomain.Enums
     /// </summary>
     public enum EDomainModes
     {
-        None,
+        NoStock,
         WithStock
     }
 }

@@ -21,18 +21,18 @@ namespace AxisDomain.Nomenclatures
         /// <summary>
         /// Updates the id field and creates a new state.
         /// </summary>
-        public AxisStockElement(uint id, EOperTypes operationType, DateTime dateTime,
-            uint itemId, decimal qty, decimal price)
+        public AxisStockElement(uint id, EOperTypes operType, DateTime lotDate,
+            uint productId, decimal quantity, decimal price)
         {
             // The control list starts empty, so updates apply no checks until SetControlStates is
             // called.
             this.controlStates = new List<EControlStates>();
 
             Id = id;
-            OperationType = operationType;
-            DateTime = dateTime;
-            ItemId = itemId;
-            Qty = qty;
+            OperationType = operType;
+            DateTime = lotDate;
+            ItemId = productId;
+            Qty = quantity;
             Price = price;
             // A zero id marks the element as not synchronized. Any other id marks it as
             // synchronized.

@@ -1,5 +1,6 @@
 using AxisDomain.Enums;
 using AxisDomain.Interfaces;
+using AxisDomain.Operations.OperationElement;
 using AxisDomain.States;
 using Microinvest.CommonLibrary.Enums;
 using System.Collections.Generic;
@@ -59,10 +60,10 @@ namespace AxisDomain.Operations
                             // The quantity written off is in base units: the line quantity times
                             // the active code's multiplier.
                             result = this.stock.WriteOffQuantity(
-                                type: product.ProductType,
-                                id: product.ProductId,
+                                itemType: product.ProductType,
+                                productId: product.ProductId,
                                 storageId: product.StorageId,
-                                quantity: product.Qty * product.ActiveProductCode.Multiplier);
+                                qtyGap: product.Qty * product.ActiveProductCode.Multiplier);
 
                             if (!result.IsSuccess)
                             {

@@ -1,6 +1,7 @@
 using AxisDomain.Enums;
 using AxisDomain.Interfaces;
 using AxisDomain.Nomenclatures;
+using AxisDomain.Operations.OperationElement;
 using AxisDomain.States;
 using Microinvest.CommonLibrary.Enums;
 using System;

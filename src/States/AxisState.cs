@@ -20,7 +20,7 @@ namespace AxisDomain.States
         /// </summary>
         /// <param name="isSuccess">Operation status of success.</param>
         /// <param name="stateError">State error.</param>
-        public AxisState(bool isSuccess, EStateErrors stateError)
+        public AxisState(bool isSuccess, EStateErrors stateError = EStateErrors.NoError)
         {
             // Stores the outcome as given; the constructor does not check that a success carries
             // EStateErrors.NoError, so callers should test IsSuccess rather than the error value.
