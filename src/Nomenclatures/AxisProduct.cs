@@ -297,12 +297,15 @@ namespace AxisDomain.Nomenclatures
 
 		public AxisProduct Clone()
 		{
-			// Only Price1 is carried over, so the other price groups are zero in the clone.
 			var newProduct = new AxisProduct(Id, Name, GetCode().Code, GetBarcode().Code, GetMeasure(), GetPrice(), VATGroup?.Clone(),
 				Group?.Clone(), ProductType, nomenclatureHelper);
 			foreach (var additionalCode in GetAdditionalCodes())
 			{
 				newProduct.AddCode(additionalCode.Clone());
+			}
+			foreach (var price1 in prices)
+			{
+				newProduct.UpdatePrice(price1.Value, price1.Key);
 			}
 
 			return newProduct;

@@ -167,8 +167,7 @@ namespace AxisDomain.Nomenclatures
 
             if (state.IsSuccess)
             {
-                // The event passes the caller's element, not the stored one that was updated.
-                StockDataChanged?.Invoke(element, Enums.EStockActions.ElementUpdated);
+                StockDataChanged?.Invoke(stockEl, Enums.EStockActions.ElementUpdated);
             }
 
             return state;
@@ -259,10 +258,8 @@ namespace AxisDomain.Nomenclatures
             //контроль від'ємного залишку 
             if (controlStates.Contains(States.EControlStates.NoNegativeBalance))
             {
-                // The new quantity is counted both as qtyGap and as the extra sale added above.
-                // For example, with lots of 10, no open sales and qtyGap 4, the check compares 8
-                // with 10.
-                if (qtyGap + sortedDomainSales.Sum(el => el.Qty) > sortedDomainBalances.Sum(el => el.Qty))
+                // The open sales, the new quantity among them, must not exceed the open lots.
+                if (sortedDomainSales.Sum(el => el.Qty) > sortedDomainBalances.Sum(el => el.Qty))
                 {
                     return new States.AxisState(false, States.EStateErrors.NegativeBalance);
                 }

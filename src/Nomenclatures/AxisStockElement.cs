@@ -193,13 +193,14 @@ namespace AxisDomain.Nomenclatures
         /// </summary>
         public void Restore()
         {
-            // Restore does not reset IsQtyChanged, IsPriceChanged or IsAccounted, so they can
-            // still report changes that were rolled back.
+            // Restore does not reset IsQtyChanged or IsPriceChanged, so they can still report
+            // changes that were rolled back; IsAccounted follows the restored quantity.
             Id = uint.Parse(tmpState[nameof(Id)].ToString());
             OperationType = (EOperTypes)tmpState[nameof(OperationType)];
             DateTime = (DateTime)tmpState[nameof(DateTime)];
             ItemId = uint.Parse(tmpState[nameof(ItemId)].ToString());
             Qty = decimal.Parse(tmpState[nameof(Qty)].ToString());
+            IsAccounted = Qty == decimal.Zero;
             Price = decimal.Parse(tmpState[nameof(Price)].ToString());
         }
 

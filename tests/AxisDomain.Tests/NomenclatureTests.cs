@@ -101,6 +101,7 @@ namespace AxisDomain.Tests
 
             var clone = cola.Clone();
             Assert.Equal(("C7", "pcs", 2.40m), (clone.GetCode().Code, clone.GetMeasure(), clone.GetPrice()));
+            Assert.Equal((2.00m, 2.20m, 1.235m), (clone.GetPrice(EPriceGroups.Price2), clone.GetPrice(EPriceGroups.Price3), clone.GetPrice(EPriceGroups.Price9)));
             Assert.True(Sample.Box(clone) == Sample.Box(cola));
         }
     }

@@ -70,10 +70,37 @@ namespace AxisDomain.Tests
         public void Line_CloneHasNewIdAndSamePricing()
         {
             Sample.ResetStock();
-            var line = Line(EOperTypes.OtSubtraction, Sample.Cola(Sample.Helper));
+            var line = AxisOperationProductFactory.CreateInstance(EOperTypes.OtSubtraction, Sample.Cola(Sample.Helper),
+                EPriceGroups.Price2, EPriceGroups.Retail, EPurchasePriceModes.Last, Sample.Helper);
             var clone = line.Clone();
             Assert.NotEqual(line.Id, clone.Id);
-            Assert.Equal((line.Price, line.Discount, line.Amount), (clone.Price, clone.Discount, clone.Amount));
+            Assert.Equal((2.00m, 10m, 1.80m), (clone.Price, clone.Discount, clone.Amount));
+        }
+
+        [Fact]
+        public void Line_PurchaseCloneKeepsControlStates()
+        {
+            Sample.ResetStock();
+            var clone = Line(EOperTypes.OtAddition, Sample.Cola(Sample.Helper), EControlStates.NoNegativeQty).Clone();
+            Assert.Equal(EStateErrors.NegativeQty, clone.UpdateQuantity(-1m).StateError);
+        }
+
+        [Fact]
+        public void Line_PriceGroupChangeKeepsLineClassPriceAndCodeMultiplier()
+        {
+            Sample.ResetStock();
+            var purchase = Line(EOperTypes.OtAddition, Sample.Cola(Sample.Helper));
+            purchase.UpdateCustomerPriceGroup(EPriceGroups.Price2);
+            Assert.Equal(1.50m, purchase.Price);
+
+            var cola = Sample.Cola(Sample.Helper);
+            var sale = Line(EOperTypes.OtSubtraction, cola);
+            sale.UpdateProductCode(Sample.Box(cola));
+            Assert.Equal(28.80m, sale.Price);
+            sale.UpdateCustomerPriceGroup(EPriceGroups.Price3);
+            Assert.Equal(26.40m, sale.Price);
+            sale.UpdateTradeObjectPriceGroup(EPriceGroups.Price2);
+            Assert.Equal(26.40m, sale.Price);
         }
     }
 }

@@ -76,10 +76,15 @@ namespace AxisDomain.Tests
             stock.Add(Product, lot);
             int raised = 0;
             stock.StockDataChanged += (element, action) => raised++;
+            AxisStockElement changed = null;
+            stock.StockDataChanged += (element, action) => changed = element;
+            Assert.True(stock.ChangePrice(Sample.Lot(2m, 11m)).IsSuccess);
+            Assert.Same(lot, changed);
+            lot.UpdatePrice(10m);
             Assert.Equal(EStateErrors.NegativeBalance, stock.ChangeQuantity(Sample.Lot(-1m, 10m)).StateError);
             Assert.Equal(EStateErrors.NegativePrice, stock.ChangePrice(Sample.Lot(2m, -1m)).StateError);
             Assert.True(stock.ChangeQuantity(Sample.Lot(5m, 99m)).IsSuccess);
-            Assert.Equal((2m, 10m, 0), (lot.Qty, lot.Price, raised));
+            Assert.Equal((2m, 10m, 1), (lot.Qty, lot.Price, raised));
         }
 
         [Theory]
@@ -105,6 +110,8 @@ namespace AxisDomain.Tests
             Assert.Equal(EStateErrors.NegativeBalance, stock.WriteOffQuantity(Product, Sample.ColaId, 0, 11m).StateError);
             Assert.Single(stock[Sample.ColaId]);
             Assert.Equal(10m, stock.GetBalanceQuantity(Sample.ColaId));
+            Assert.True(stock.WriteOffQuantity(Product, Sample.ColaId, 0, 6m).IsSuccess);
+            Assert.Equal(4m, stock.GetBalanceQuantity(Sample.ColaId));
 
             stock = Sample.ResetStock();
             stock.Add(Product, Sample.Lot(10m, 1m));
@@ -141,6 +148,20 @@ namespace AxisDomain.Tests
             loose.UpdatePrice(2m);
             loose.Restore();
             Assert.Equal((5m, -1m), (loose.Qty, loose.Price));
+        }
+
+        [Fact]
+        public void Element_RestoreBringsBackIsAccounted()
+        {
+            var stock = Sample.ResetStock();
+            var lot = Sample.Lot(5m, 1.5m);
+            stock.Add(Product, lot);
+            lot.SaveChanges();
+            lot.UpdateQuantity(-5m);
+            lot.Restore();
+            Assert.Equal((5m, false), (lot.Qty, lot.IsAccounted));
+            stock.Normalize();
+            Assert.Equal(5m, stock.GetBalanceQuantity(Sample.ColaId));
         }
     }
 }

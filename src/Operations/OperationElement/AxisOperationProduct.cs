@@ -398,9 +398,9 @@ namespace AxisDomain.Operations.OperationElement
         public void UpdateCustomerPriceGroup(EPriceGroups priceGroup)
         {
             this.customerPriceGroup = priceGroup;
-            // The price comes from the product for both groups together, so a change on either
-            // side replaces any manually set price.
-            this.Price = this.product.GetPrice(this.customerPriceGroup, this.tradeObjectPriceGroup);
+            // The line class prices the active code for both groups together, so a change on
+            // either side replaces any manually set price.
+            this.Price = this.GetPrice() * this.ActiveProductCode.Multiplier;
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace AxisDomain.Operations.OperationElement
         public void UpdateTradeObjectPriceGroup(EPriceGroups priceGroup)
         {
             this.tradeObjectPriceGroup = priceGroup;
-            this.Price = this.product.GetPrice(this.customerPriceGroup, this.tradeObjectPriceGroup);
+            this.Price = this.GetPrice() * this.ActiveProductCode.Multiplier;
         }
 
         /// <summary>

@@ -51,12 +51,11 @@ namespace AxisDomain.Operations.OperationElement
 		}
 
 		/// <summary>
-		/// The clone keeps price groups and price mode but not control states or lot method, so
-		/// those fall back to the base defaults.
+		/// The clone keeps control states but not the lot method.
 		/// </summary>
 		public override IAxisOperationProduct Clone()
 		{
-			return new AxisPurchaseProduct(product.Clone(), customerPriceGroup, tradeObjectPriceGroup, priceMode, nomenclatureHelper);
+			return new AxisPurchaseProduct(product.Clone(), customerPriceGroup, tradeObjectPriceGroup, priceMode, controlStates, nomenclatureHelper);
 		}
 	}
 }
