@@ -271,9 +271,9 @@ namespace AxisDomain.Nomenclatures
 			UpdateBarcode(tmpState["Barcode"].ToString());
 			UpdateMeasure(tmpState["Measure"].ToString());
 			ProductType = (EItemTypes)tmpState[nameof(ProductType)];
-			foreach (var price1 in prices)
+			// Copied first, because UpdatePrice writes back into prices.
+			foreach (var price1 in prices.ToList())
 			{
-				// This writes back into prices while iterating it, which only sets existing keys.
 				UpdatePrice(decimal.Parse(tmpState[price1.Key.ToString()].ToString()), price1.Key);
 			}
 			Group.Restore();

@@ -255,7 +255,9 @@ namespace AxisDomain.Nomenclatures
 		/// </returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Built from the fields that == compares, so equal codes hash alike.
+			return Id.GetHashCode() ^ (Code?.GetHashCode() ?? 0) ^ ProductIdentifier.GetHashCode()
+				^ (Measure?.GetHashCode() ?? 0) ^ Multiplier.GetHashCode() ^ UnitMeasureType.GetHashCode();
 		}
 
 		#endregion

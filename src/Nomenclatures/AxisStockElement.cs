@@ -291,7 +291,9 @@ namespace AxisDomain.Nomenclatures
         /// </returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Built from the fields that == compares, so equal elements hash alike.
+            return Id.GetHashCode() ^ OperationType.GetHashCode() ^ DateTime.GetHashCode()
+                ^ ItemId.GetHashCode() ^ Price.GetHashCode() ^ Qty.GetHashCode();
         }
         #endregion
 

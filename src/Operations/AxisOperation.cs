@@ -113,18 +113,14 @@ namespace AxisDomain.Operations
             }
 
             this.Customer = customer;
-            if (this.Customer != null)
-            {
-                // Existing lines are repriced before the new handlers are attached, so the initial
-                // update is not repeated by an event.
-                this.UpdateCustomerPriceGroup(this.Customer.PriceGroup);
-                if (this.Customer.Group != null)
-                {
-                    // The group discount is combined with each line's base discount by
-                    // SetAdditionalDiscount; a manual discount set on a line is replaced.
-                    this.SetAdditionalDiscount(this.Customer.Group.Discount);
-                }
-            }
+            // Existing lines are repriced before the new handlers are attached, so the initial
+            // update is not repeated by an event. Without a customer they go back to the Retail
+            // price group, as AddProduct prices them.
+            this.UpdateCustomerPriceGroup(this.Customer == null ? EPriceGroups.Retail : this.Customer.PriceGroup);
+            // The group discount is combined with each line's base discount by
+            // SetAdditionalDiscount; a manual discount set on a line is replaced. Without a
+            // customer group only the base discount is left.
+            this.SetAdditionalDiscount(this.Customer == null || this.Customer.Group == null ? decimal.Zero : this.Customer.Group.Discount);
 
             if (this.Customer != null)
             {
@@ -150,10 +146,9 @@ namespace AxisDomain.Operations
             }
 
             this.TradeObject = tradeObject;
-            if (this.TradeObject != null)
-            {
-                this.UpdateTradeObjectPriceGroup(this.TradeObject.PriceGroup);
-            }
+            // Without a trade object the lines go back to the Retail price group, as AddProduct
+            // prices them.
+            this.UpdateTradeObjectPriceGroup(this.TradeObject == null ? EPriceGroups.Retail : this.TradeObject.PriceGroup);
 
             if (this.TradeObject != null)
             {
@@ -178,9 +173,7 @@ namespace AxisDomain.Operations
                 this.controlStates,
                 priceMode,
                 nomenclatureHelper);
-            // Customer.Group is not null-checked here, unlike SetCustomer; a customer without a
-            // group makes this call throw.
-            if (this.Customer != null)
+            if (this.Customer != null && this.Customer.Group != null)
             {
                 newProduct.SetAdditionalDiscount(this.Customer.Group.Discount);
             }
@@ -194,7 +187,7 @@ namespace AxisDomain.Operations
         /// <param name="newProduct">New product.</param>
         public void AddProduct(IAxisOperationProduct newProduct)
         {
-            if (this.Customer != null)
+            if (this.Customer != null && this.Customer.Group != null)
             {
                 newProduct.SetAdditionalDiscount(this.Customer.Group.Discount);
             }
@@ -236,9 +229,8 @@ namespace AxisDomain.Operations
         /// <param name="products">Products.</param>
         public void RemoveProduct(IEnumerable<IAxisOperationProduct> products)
         {
-            // If the argument is ProductsList itself, removing while enumerating throws, because
-            // the list changes during the loop.
-            foreach (IAxisOperationProduct product in products)
+            // Copied first, so ProductsList itself can be passed while lines are removed from it.
+            foreach (IAxisOperationProduct product in products.ToList())
             {
                 this.RemoveProduct(product);
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AxisDomain.Nomenclatures;
 using AxisDomain.States;
 using Microinvest.CommonLibrary.Enums;
@@ -48,6 +49,7 @@ namespace AxisDomain.Tests
             box.UpdateCode("X");
             Assert.True(box.UpdateMultiplier(6m).IsSuccess);
             Assert.True(box.Clone() == box);
+            Assert.Contains(box.Clone(), new HashSet<AxisProductCode> { box });
             box.Restore();
             Assert.Equal(("C7-12", 12m), (box.Code, box.Multiplier));
         }

@@ -67,6 +67,21 @@ namespace AxisDomain.Tests
         }
 
         [Fact]
+        public void Line_WithoutHelperWorksOutVATAndBalancePrice()
+        {
+            var stock = Sample.ResetStock();
+            stock.Add(EItemTypes.Product, Sample.Lot(1m, 1.50m));
+            var line = AxisOperationProductFactory.CreateInstance(EOperTypes.OtSubtraction, Sample.Cola(),
+                EPriceGroups.Retail, EPriceGroups.Retail, EPurchasePriceModes.WeightedAverage, null);
+            Assert.Equal((2.16m, 0.36m, 0.25m), (line.Amount, line.VAT, line.BalanceVAT));
+
+            Sample.ResetStock();
+            var taking = AxisOperationProductFactory.CreateInstance(EOperTypes.OtStockTaking, Sample.Cola(),
+                EPriceGroups.Retail, EPriceGroups.Retail, EPurchasePriceModes.Last, null);
+            Assert.Equal((0m, 0m), (taking.BalancePrice, taking.Amount));
+        }
+
+        [Fact]
         public void Line_CloneHasNewIdAndSamePricing()
         {
             Sample.ResetStock();

@@ -146,7 +146,7 @@ namespace AxisDomain.Tests
         }
 
         [Fact]
-        public void Operation_ReplacedCustomerNoLongerReprices()
+        public void Operation_ReplacedOrClearedCustomerAndTradeObjectNoLongerPrice()
         {
             Sample.ResetStock();
             var sale = Sale();
@@ -156,7 +156,18 @@ namespace AxisDomain.Tests
             sale.SetCustomer(null);
             acme.UpdatePriceGroup(EPriceGroups.Price3);
             acme.Group.UpdateDiscount(50m);
-            Assert.Equal((2.00m, 14.5m), (sale.ProductsList[0].Price, sale.ProductsList[0].Discount));
+            Assert.Equal((2.40m, 10m), (sale.ProductsList[0].Price, sale.ProductsList[0].Discount));
+            sale.SetTradeObject(new AxisTradeObject(1, "Shop", EPriceGroups.Price3));
+            sale.SetTradeObject(null);
+            Assert.Equal(2.40m, sale.ProductsList[0].Price);
+
+            var groupless = new AxisCompany(2, "Solo", "", "", "", "", "", "", "", "", "", "", "", null,
+                EPartnerTypes.Customer, EPriceGroups.Price2);
+            sale.SetCustomer(acme);
+            sale.SetCustomer(groupless);
+            sale.AddProduct(Sample.Cola(Sample.Helper));
+            sale.AddProduct(sale.ProductsList[0].Clone());
+            Assert.All(sale.ProductsList, line => Assert.Equal((2.00m, 10m), (line.Price, line.Discount)));
         }
 
         [Fact]
@@ -180,6 +191,10 @@ namespace AxisDomain.Tests
             Assert.Equal(2, sale.ProductsList.Count);
             sale.RemoveProduct(sale.ProductsList.Take(1).ToList());
             Assert.Single(sale.ProductsList);
+            sale.AddProduct(Sample.Cola(Sample.Helper));
+            sale.RemoveProduct(sale.ProductsList);
+            Assert.Empty(sale.ProductsList);
+            sale.AddProduct(Sample.Cola(Sample.Helper));
             sale.ClearProductsList();
             Assert.Empty(sale.ProductsList);
         }

@@ -130,6 +130,7 @@ namespace AxisDomain.Tests
             var loose = Sample.Lot(5m, 1.5m);
             stock.Add(Product, lot);
             Assert.True(lot == loose && lot.Equals(loose.Clone()));
+            Assert.Contains(loose.Clone(), new HashSet<AxisStockElement> { lot });
 
             Assert.Equal(EStateErrors.NegativeBalance, lot.UpdateQuantity(-7m).StateError);
             Assert.Equal(EStateErrors.NegativePrice, lot.UpdatePrice(-1m).StateError);

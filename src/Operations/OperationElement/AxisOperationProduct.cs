@@ -17,7 +17,7 @@ namespace AxisDomain.Operations.OperationElement
         #region Fields
         /// <summary>
         /// Can be null; the rounding in Price, Amount and CalculateDiscountAmount then falls back
-        /// to Math.Round, but the VAT properties dereference it without a check.
+        /// to Math.Round, and GetVATValue works out the VAT itself.
         /// </summary>
         protected readonly INomenclatureHelper nomenclatureHelper;
         /// <summary>
@@ -265,12 +265,12 @@ namespace AxisDomain.Operations.OperationElement
         /// <summary>
         /// Balance VAT.
         /// </summary>
-        public decimal BalanceVAT { get { return this.nomenclatureHelper.GetVATValue(this.BalancePrice, this.product.VATGroup.VATValue, true); } }
+        public decimal BalanceVAT { get { return this.GetVATValue(this.BalancePrice); } }
 
         /// <summary>
         /// VAT.
         /// </summary>
-        public decimal VAT { get { decimal priceWithDiscount = this.CalculatePriceWithDiscount(); return this.nomenclatureHelper.GetVATValue(priceWithDiscount, this.product.VATGroup.VATValue, true); } }
+        public decimal VAT { get { decimal priceWithDiscount = this.CalculatePriceWithDiscount(); return this.GetVATValue(priceWithDiscount); } }
 
         /// <summary>
         /// Amount.
@@ -538,6 +538,20 @@ namespace AxisDomain.Operations.OperationElement
             // A zero quantity divides by 1 instead, so VAT is computed on the discounted amount
             // without a divide-by-zero.
             return (this.CalculateAmount() - this.CalculateDiscountAmount()) / (this.Qty == 0.0M ? 1.0M : this.Qty);
+        }
+
+        private decimal GetVATValue(decimal price)
+        {
+            decimal vatPercent = this.product.VATGroup.VATValue;
+            if (this.nomenclatureHelper != null)
+            {
+                return this.nomenclatureHelper.GetVATValue(price, vatPercent, true);
+            }
+            else
+            {
+                // The VAT included in the price, rounded like the price: 2.40 at 20% holds 0.40.
+                return Math.Round(price * vatPercent / (100 + vatPercent), 3, MidpointRounding.AwayFromZero);
+            }
         }
         #endregion
     }

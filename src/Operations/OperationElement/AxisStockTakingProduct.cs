@@ -66,12 +66,10 @@ namespace AxisDomain.Operations.OperationElement
 			get
 			{
 				var balancePrice = base.BalancePrice;
-				// A zero balance price falls back to the last purchase price, so items with no
-				// priced stock still get a value.
-				if (balancePrice == decimal.Zero)
+				// A zero balance price falls back to the helper's last purchase price, so items with
+				// no priced stock still get a value; without a helper it stays zero.
+				if (balancePrice == decimal.Zero && nomenclatureHelper != null)
 				{
-					// This dereferences nomenclatureHelper without the null check that Amount
-					// makes.
 					balancePrice = nomenclatureHelper.GetLastPurchasePrice(ProductId);
 				}
 
