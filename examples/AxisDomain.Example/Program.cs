@@ -68,6 +68,6 @@ internal sealed class ShopHelper : INomenclatureHelper
     public decimal GetAveragePurchasePrice(uint itemId) =>
         purchasePrices.TryGetValue(itemId, out var prices) ? prices.Average : 0m;
 
-    public decimal GetVATValue(decimal price, decimal vATPercent, bool isVATIncluded) =>
-        isVATIncluded ? price * vATPercent / (100 + vATPercent) : price * vATPercent / 100;
+    public decimal GetVATValue(decimal price, decimal vatPercent, bool isVATIncluded) =>
+        isVATIncluded ? price * vatPercent / (100 + vatPercent) : price * vatPercent / 100;
 }

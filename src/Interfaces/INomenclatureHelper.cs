@@ -16,7 +16,7 @@ namespace AxisDomain.Interfaces
 
         decimal GetVATValue(
             decimal price,
-            decimal vATPercent,
+            decimal vatPercent,
             bool isVATIncluded);
     }
 }

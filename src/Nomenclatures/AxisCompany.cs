@@ -25,14 +25,14 @@ namespace AxisDomain.Nomenclatures
 		/// defer to the trade object's group.
 		/// </summary>
 		public AxisCompany(uint id, string name, string principal, string city, string address, string phone,
-			string taxNumber, string vATNumber, string bankName, string bankBic, string iBAN, string discountCard,
+			string taxNumber, string vatNumber, string bankName, string bankBic, string iban, string discountCard,
 			string email, AxisNomenclatureGroup group, EPartnerTypes companyType)
-			: this(id, name, principal, city, address, phone, taxNumber, vATNumber, bankName, bankBic, iBAN,
+			: this(id, name, principal, city, address, phone, taxNumber, vatNumber, bankName, bankBic, iban,
 				  discountCard, email, group, companyType, EPriceGroups.Price1)
 		{ }
 
 		public AxisCompany(uint id, string name, string principal, string city, string address, string phone,
-			string taxNumber, string vATNumber, string bankName, string bankBic, string iBAN, string discountCard,
+			string taxNumber, string vatNumber, string bankName, string bankBic, string iban, string discountCard,
 			string email, AxisNomenclatureGroup group, EPartnerTypes companyType, EPriceGroups priceGroup)
 		{
 			Id = id;
@@ -42,10 +42,10 @@ namespace AxisDomain.Nomenclatures
 			Address = address;
 			Phone = phone;
 			TaxNumber = taxNumber;
-			VATNumber = vATNumber;
+			VATNumber = vatNumber;
 			BankName = bankName;
 			BankBIC = bankBic;
-			IBAN = iBAN;
+			IBAN = iban;
 			DiscountCard = discountCard;
 			Email = email;
 			Group = group;
@@ -149,9 +149,9 @@ namespace AxisDomain.Nomenclatures
 			return new AxisState(true, EStateErrors.NoError);
 		}
 
-		public AxisState UpdateVATNumber(string vATNumber)
+		public AxisState UpdateVATNumber(string vatNumber)
 		{
-			VATNumber = vATNumber;
+			VATNumber = vatNumber;
 			return new AxisState(true, EStateErrors.NoError);
 		}
 
@@ -160,15 +160,15 @@ namespace AxisDomain.Nomenclatures
 			BankName = bankName;
 		}
 
-		public AxisState UpdateBankBic(string bIC)
+		public AxisState UpdateBankBic(string bic)
 		{
-			BankBIC = bIC;
+			BankBIC = bic;
 			return new AxisState(true, EStateErrors.NoError);
 		}
 
-		public AxisState UpdateIBAN(string iBAN)
+		public AxisState UpdateIBAN(string iban)
 		{
-			IBAN = iBAN;
+			IBAN = iban;
 			return new AxisState(true, EStateErrors.NoError);
 		}
 
@@ -177,9 +177,9 @@ namespace AxisDomain.Nomenclatures
 			DiscountCard = discountCard;
 		}
 
-		public AxisState UpdateEmail(string e_mail)
+		public AxisState UpdateEmail(string email)
 		{
-			Email = e_mail;
+			Email = email;
 			return new AxisState(true, EStateErrors.NoError);
 		}
 

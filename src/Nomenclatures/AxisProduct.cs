@@ -27,12 +27,12 @@ namespace AxisDomain.Nomenclatures
 		private readonly IList<AxisProductCode> tmpCodes;
 
 		public AxisProduct(uint id, string name, string code, string barcode, string measure, decimal price,
-			AxisVATGroup vATGroup, AxisNomenclatureGroup group, EItemTypes itemType)
-			: this(id, name, code, barcode, measure, price, vATGroup, group, itemType, null)
+			AxisVATGroup vatGroup, AxisNomenclatureGroup group, EItemTypes itemType)
+			: this(id, name, code, barcode, measure, price, vatGroup, group, itemType, null)
 		{ }
 
 		public AxisProduct(uint id, string name, string code, string barcode, string measure, decimal price,
-			AxisVATGroup vATGroup, AxisNomenclatureGroup group, EItemTypes itemType, INomenclatureHelper nomenclatureHelper)
+			AxisVATGroup vatGroup, AxisNomenclatureGroup group, EItemTypes itemType, INomenclatureHelper nomenclatureHelper)
 		{
 			Id = id;
 			Name = name;
@@ -43,7 +43,7 @@ namespace AxisDomain.Nomenclatures
 				new AxisProductCode(0, code, EProductIdentifiers.Code, measure, 1.0m, EUnitMeasureTypes.MainUnitMeasure),
 				new AxisProductCode(0, barcode, EProductIdentifiers.Barcode, measure, 1.0m, EUnitMeasureTypes.MainUnitMeasure)
 			};
-			VATGroup = vATGroup;
+			VATGroup = vatGroup;
 			Group = group;
 			ProductType = itemType;
 			this.nomenclatureHelper = nomenclatureHelper;

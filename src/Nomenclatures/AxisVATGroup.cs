@@ -10,12 +10,12 @@ namespace AxisDomain.Nomenclatures
         /// <summary>
         /// VAT group with Id, name, code and rate; the snapshot is filled at construction.
         /// </summary>
-        public AxisVATGroup(uint id, string name, string code, decimal vATValue)
+        public AxisVATGroup(uint id, string name, string code, decimal vatValue)
         {
             Id = id;
             Name = name;
             Code = code;
-            VATValue = vATValue;
+            VATValue = vatValue;
 
             tmpState = new Dictionary<string, object>
             {

@@ -26,8 +26,8 @@ namespace AxisDomain.Tests
 
         public decimal GetAveragePurchasePrice(uint itemId) => 1.40m;
 
-        public decimal GetVATValue(decimal price, decimal vATPercent, bool isVATIncluded) =>
-            isVATIncluded ? price * vATPercent / (100 + vATPercent) : price * vATPercent / 100;
+        public decimal GetVATValue(decimal price, decimal vatPercent, bool isVATIncluded) =>
+            isVATIncluded ? price * vatPercent / (100 + vatPercent) : price * vatPercent / 100;
     }
 
     /// <summary>
