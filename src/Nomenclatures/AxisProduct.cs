@@ -72,9 +72,9 @@ namespace AxisDomain.Nomenclatures
 				{ nameof(ProductType), ProductType }
 			};
 			// Price keys are stored under each enum's name, which Restore uses to read them back.
-			foreach (var price1 in prices)
+			foreach (var groupPrice in prices)
 			{
-				tmpState.Add(price1.Key.ToString(), price1.Value);
+				tmpState.Add(groupPrice.Key.ToString(), groupPrice.Value);
 			}
 			tmpCodes = new List<AxisProductCode>();
 		}
@@ -244,9 +244,9 @@ namespace AxisDomain.Nomenclatures
 			tmpState["Barcode"] = GetBarcode().Code;
 			tmpState["Measure"] = GetMeasure();
 			tmpState[nameof(ProductType)] = ProductType;
-			foreach (var price1 in prices)
+			foreach (var groupPrice in prices)
 			{
-				tmpState[price1.Key.ToString()] = price1.Value;
+				tmpState[groupPrice.Key.ToString()] = groupPrice.Value;
 			}
 			Group.SaveChanges();
 			VATGroup.SaveChanges();
@@ -272,9 +272,9 @@ namespace AxisDomain.Nomenclatures
 			UpdateMeasure(tmpState["Measure"].ToString());
 			ProductType = (EItemTypes)tmpState[nameof(ProductType)];
 			// Copied first, because UpdatePrice writes back into prices.
-			foreach (var price1 in prices.ToList())
+			foreach (var groupPrice in prices.ToList())
 			{
-				UpdatePrice(decimal.Parse(tmpState[price1.Key.ToString()].ToString()), price1.Key);
+				UpdatePrice(decimal.Parse(tmpState[groupPrice.Key.ToString()].ToString()), groupPrice.Key);
 			}
 			Group.Restore();
 			VATGroup.Restore();
@@ -303,9 +303,9 @@ namespace AxisDomain.Nomenclatures
 			{
 				newProduct.AddCode(additionalCode.Clone());
 			}
-			foreach (var price1 in prices)
+			foreach (var groupPrice in prices)
 			{
-				newProduct.UpdatePrice(price1.Value, price1.Key);
+				newProduct.UpdatePrice(groupPrice.Value, groupPrice.Key);
 			}
 
 			return newProduct;

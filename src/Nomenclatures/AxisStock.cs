@@ -455,8 +455,8 @@ namespace AxisDomain.Nomenclatures
             for (int i = 0; i < sales.Count; i++)
             {
                 decimal saleQty = Math.Abs(sales[i].Qty);
-                decimal _qty = Math.Min(Math.Abs(qty), saleQty);
-                sales[i].UpdateQuantity(sales[i].OperationType == EOperTypes.ReverseOutcoming || (sales[i].OperationType == EOperTypes.Outcoming && sales[i].Qty < 0) ? _qty : -_qty);
+                decimal coveredQty = Math.Min(Math.Abs(qty), saleQty);
+                sales[i].UpdateQuantity(sales[i].OperationType == EOperTypes.ReverseOutcoming || (sales[i].OperationType == EOperTypes.Outcoming && sales[i].Qty < 0) ? coveredQty : -coveredQty);
                 // The whole sale quantity is subtracted even when only part of it was covered, so
                 // the loop stops after the first sale that covers the remainder.
                 qty -= saleQty;
