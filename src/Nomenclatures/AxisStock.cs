@@ -494,7 +494,7 @@ namespace AxisDomain.Nomenclatures
         /// Only Product and PackProduct carry stock; every other type is ignored by Add and
         /// WriteOffQuantity.
         /// </summary>
-        private bool IsStockingItemType(Microinvest.CommonLibrary.Enums.EItemTypes itemType)
+        private bool IsStockingItemType(EItemTypes itemType)
         {
             switch (itemType)
             {
@@ -506,7 +506,7 @@ namespace AxisDomain.Nomenclatures
                 case EItemTypes.Dish:
                 case EItemTypes.DishSet:
                 case EItemTypes.Note:
-                    return false; ;
+                    return false;
                 default:
                     return false;
             } 

@@ -62,7 +62,7 @@ namespace AxisDomain.Operations
 
             // The stock event is forwarded as the parameterless StockDataChanged; Dispose detaches
             // this handler again.
-            this.stock.StockDataChanged += new Action<AxisStockElement, EStockActions>(Stock_DataChanged);
+            this.stock.StockDataChanged += Stock_DataChanged;
         }
         #endregion
         /// <summary>
@@ -105,10 +105,10 @@ namespace AxisDomain.Operations
             // customer that is no longer set do not reach this operation.
             if (this.Customer != null)
             {
-                this.Customer.PriceGroupChanged -= new Action<EPriceGroups>(this.CustomerPriceGroupChanged);
+                this.Customer.PriceGroupChanged -= this.CustomerPriceGroupChanged;
                 if (this.Customer.Group != null)
                 {
-                    this.Customer.Group.DiscountChanged -= new Action<AxisNomenclatureGroup>(this.CustomerDiscountChanged);
+                    this.Customer.Group.DiscountChanged -= this.CustomerDiscountChanged;
                 }
             }
 
@@ -124,10 +124,10 @@ namespace AxisDomain.Operations
 
             if (this.Customer != null)
             {
-                this.Customer.PriceGroupChanged += new Action<EPriceGroups>(this.CustomerPriceGroupChanged);
+                this.Customer.PriceGroupChanged += this.CustomerPriceGroupChanged;
                 if (this.Customer.Group != null)
                 {
-                    this.Customer.Group.DiscountChanged += new Action<AxisNomenclatureGroup>(this.CustomerDiscountChanged);
+                    this.Customer.Group.DiscountChanged += this.CustomerDiscountChanged;
                 }
             }
         }
@@ -360,10 +360,10 @@ namespace AxisDomain.Operations
         {
             if (this.Customer != null)
             {
-                this.Customer.PriceGroupChanged -= new Action<EPriceGroups>(this.CustomerPriceGroupChanged);
+                this.Customer.PriceGroupChanged -= this.CustomerPriceGroupChanged;
                 if (this.Customer.Group != null)
                 {
-                    this.Customer.Group.DiscountChanged -= new Action<AxisNomenclatureGroup>(this.CustomerDiscountChanged);
+                    this.Customer.Group.DiscountChanged -= this.CustomerDiscountChanged;
                 }
             }
 
@@ -372,7 +372,7 @@ namespace AxisDomain.Operations
                 this.TradeObject.PriceGroupChanged -= this.TradeObjectPriceGroupChanged;
             }
 
-            this.stock.StockDataChanged -= new Action<AxisStockElement, EStockActions>(this.Stock_DataChanged);
+            this.stock.StockDataChanged -= this.Stock_DataChanged;
         }
         #endregion
 

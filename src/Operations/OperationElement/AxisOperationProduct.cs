@@ -270,7 +270,7 @@ namespace AxisDomain.Operations.OperationElement
         /// <summary>
         /// VAT.
         /// </summary>
-        public decimal VAT { get { decimal priceWithDiscount = this.CalculatePriceWithDiscount(); return this.GetVATValue(priceWithDiscount); } }
+        public decimal VAT { get { return this.GetVATValue(this.CalculatePriceWithDiscount()); } }
 
         /// <summary>
         /// Amount.
