@@ -17,8 +17,8 @@ namespace AxisDomain.Operations
     {
         #region Fields
         /// <summary>
-        /// Each operation owns its own stock instance, built from the same lot method and control
-        /// states that are passed on to every product line.
+        /// The process's one shared stock; only the first CreateInstance call's lot method and
+        /// control states take effect.
         /// </summary>
         protected readonly AxisStock stock;
         protected readonly EDomainModes domainMode;
@@ -245,7 +245,7 @@ namespace AxisDomain.Operations
         }
 
         /// <summary>
-        /// Create a separate stock instance and performs an deal with it.
+        /// Performs the operation on the shared stock.
         /// </summary>
         /// <returns>A state of the operation.</returns>
         public virtual AxisState Perform()

@@ -40,7 +40,7 @@ namespace AxisDomain.Operations
         }
 
         /// <summary>
-        /// Create a separate stock instance and performs an deal with it.
+        /// Performs the operation on the shared stock.
         /// </summary>
         /// <returns>A state of the operation.</returns>
         public override AxisState Perform()

@@ -21,8 +21,8 @@ namespace AxisDomain.Operations.OperationElement
         /// </summary>
         protected readonly INomenclatureHelper nomenclatureHelper;
         /// <summary>
-        /// A per-line stock separate from the operation's stock; BalanceQty and the weighted
-        /// average price are read from it.
+        /// The same shared stock as the operation's; BalanceQty and the weighted average price are
+        /// read from it.
         /// </summary>
         protected readonly AxisStock stock;
         protected readonly IList<EControlStates> controlStates;
@@ -330,8 +330,7 @@ namespace AxisDomain.Operations.OperationElement
         {
             foreach (AxisProductCode code in this.product.Codes)
             {
-                // Compared with ==, so it is reference equality unless AxisProductCode defines the
-                // operator.
+                // Compared with AxisProductCode's ==, so an equal copy of a code also matches.
                 if (code == productCode)
                 {
                     this.ActiveProductCode = code;
